@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ItselfMask : MonoBehaviour {
+
+	void Start () {
+		DontDestroyOnLoad (this);
+	}
+	
+	void Update () {
+	}
+}
