@@ -209,13 +209,13 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-		public Vector3 localEulerAngles { get { return _localEuler; } set { _localEuler = value; } }
+		public Vector3 localEulerAngles { get { return new Vector3(Wrap(_localEuler.x), Wrap(_localEuler.y), Wrap(_localEuler.z)); } set { _localEuler = value; } }
 		public Quaternion localRotation { get { return Quaternion.Euler(_localEuler); } set { _localEuler = value.eulerAngles; } }
 
 		private float worldZ { get { float z = 0; for (Transform t = this; t != null; t = t._parent) z += t._localEuler.z; return z; } }
 		public Vector3 eulerAngles
 		{
-			get { return new Vector3(_localEuler.x, _localEuler.y, Wrap(worldZ)); }
+			get { return new Vector3(Wrap(_localEuler.x), Wrap(_localEuler.y), Wrap(worldZ)); }
 			set { _localEuler = new Vector3(value.x, value.y, value.z - (_parent != null ? _parent.worldZ : 0)); }
 		}
 		public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
