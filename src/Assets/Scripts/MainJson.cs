@@ -77,7 +77,7 @@ public class MainJson{
 			return;
 		}
 		try{
-			JsonNode_Object jsonObject = MyJson.Parse(onlineJsonData) as JsonNode_Object;
+			JsonNode_Object jsonObject = MyJson.MyJson.Parse(onlineJsonData) as JsonNode_Object;
 			IDictionary<string,IJsonNode> dict = jsonObject.asDict();
 			IList<IJsonNode> wxList = dict["xcx"].AsList();
 			ADControl.getInstance().setWX(wxList);

@@ -229,7 +229,7 @@ public class PanelDraw : MonoBehaviour {
 							long _i = Mathf.RoundToInt (touchStart.y / itemDataList [i].SCALE / transform.localScale.x);
 							long _j = Mathf.RoundToInt (touchStart.x / itemDataList [i].SCALE / transform.localScale.x);
 							if(_i>=0 && _i<itemDataList[i].CheckHeight && _j>=0 && _j<itemDataList[i].CheckWidth) {
-								Color c = itemDataList[i].Check [_i*itemDataList[i].CheckWidth + _j - 1];
+								Color c = itemDataList[i].Check [_i*itemDataList[i].CheckWidth + _j];
 								if(c.a.Equals(0f))
 									continue;
 								currentCheckColor = c;

@@ -65,6 +65,8 @@ public class PanelHome : MonoBehaviour {
 
         buttonMore.SetActive(ADControl.getInstance().IsShowVideo);
         buttonMore.transform.DOLocalRotate(new Vector3(0, 0, -62), 0.5f, RotateMode.Fast).SetLoops(-1, LoopType.Yoyo);
+        GameObject push = Instantiate(pushInstantiate) as GameObject;
+        push.SendMessage("init", pushArray);
     }
 
     private void onPanelRestShow(string type, string str)
