@@ -15,7 +15,8 @@ namespace UnityEngine
 		private static int nextId = 1;
 		[NonSerialized] internal int id = nextId++;
 		[NonSerialized] internal bool destroyed;
-		public string name { get; set; }
+		private string _name;
+		public virtual string name { get { return _name; } set { _name = value; } }
 
 		public int GetInstanceID() { return id; }
 
@@ -112,7 +113,6 @@ namespace UnityEngine
 		internal void Attach(Component c)
 		{
 			c.go = this;
-			c.name = name;
 			components.Add(c);
 			if (activeInHierarchy && c is MonoBehaviour mb) Host.Wake(mb);
 		}
@@ -148,6 +148,7 @@ namespace UnityEngine
 		[NonSerialized] internal GameObject go;
 		public Transform transform { get { return go.transform; } }
 		public GameObject gameObject { get { return go; } }
+		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
@@ -402,7 +403,6 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				var nc = (Component)Activator.CreateInstance(c.GetType(), true);
 				nc.go = go;
-				nc.name = go.name;
 				go.components.Add(nc);
 				map[c] = nc;
 			}

@@ -24,7 +24,7 @@ namespace UnityEngine
 		private static string pendingScene;
 
 		public static string SceneName { get; private set; }
-		public static bool QuitRequested { get; internal set; }
+		public static bool QuitRequested { get; set; }
 		public static bool Echo { get; set; }
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
