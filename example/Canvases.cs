@@ -75,7 +75,7 @@ public static class Canvases
 		new Color(0.47f, 0.33f, 0.28f), new Color(0.93f, 0.51f, 0.73f),
 	};
 
-	private static GameObject tinyPrefab, colorPrefab, touchPrefab, exitPrefab, chuoPrefab, payPrefab, videoPrefab;
+	private static GameObject tinyPrefab, colorPrefab, touchPrefab;
 
 	public static void Register()
 	{
@@ -141,12 +141,12 @@ public static class Canvases
 		more.transform.position = new Vector3(4.96f, -3.04f, -1f);
 		GameObject panelDown = Palette(root);
 
-		draw.panelExitInstantiate = exitPrefab;
+		draw.panelExitInstantiate = Panels.Exit();
 		draw.tinyInstantiate = tinyPrefab;
-		draw.scoreInstantiate = chuoPrefab;
+		draw.scoreInstantiate = Panels.Chuo();
 		draw.colorInstantiate = colorPrefab;
-		draw.panelPayInstantiate = payPrefab;
-		draw.panelVideoInstantiate = videoPrefab;
+		draw.panelPayInstantiate = Panels.Pay();
+		draw.panelVideoInstantiate = Panels.Video();
 		draw.bg = bg;
 		draw.bgPaint = bgPaint;
 		draw.buttonBack = back;
@@ -318,16 +318,12 @@ public static class Canvases
 		return go;
 	}
 
-	// Prefabs shared by all pictures (made once; prefabs outlive scenes): the panels, the sticker "tiny",
+	// Prefabs shared by all pictures (made once; prefabs outlive scenes): the sticker "tiny",
 	// the colour burst, the palette's touch effect.
 	private static void MakePrefabs()
 	{
 		if (tinyPrefab != null)
 			return;
-		exitPrefab = Panels.Exit();
-		chuoPrefab = Panels.Chuo();
-		payPrefab = Panels.Pay();
-		videoPrefab = Panels.Video();
 		tinyPrefab = Build.Sprite("tiny", null, 0f, 0f, 0.8f, 0.8f);
 		Build.AddCollider(tinyPrefab, 0.8f, 0.8f);
 		tinyPrefab = Host.Prefab(tinyPrefab);

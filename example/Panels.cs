@@ -7,6 +7,9 @@ public static class Panels
 	const float W = 11.52f;
 	const float H = 7.68f;
 
+	// Prefabs are assets: each is made once and shared by every scene that wires it.
+	static readonly System.Collections.Generic.Dictionary<string, GameObject> made = new System.Collections.Generic.Dictionary<string, GameObject>();
+
 	// A new panel root (inactive while it is built) in front of the scene.
 	static GameObject Root(string name)
 	{
@@ -26,18 +29,22 @@ public static class Panels
 	// PanelExit: buttonClose -> onButtonClose, buttonQuit -> onButtonQuit.
 	public static GameObject Exit()
 	{
+		if (made.TryGetValue("Exit", out GameObject prefab))
+			return prefab;
 		var panel = Root("PanelExit");
 		Backdrop(panel);
 		Build.Sprite("bg", panel.transform, 0f, 0f, 6f, 4f);
 		var exit = panel.AddComponent<PanelExit>();
 		exit.buttonClose = Build.Button("buttonClose", panel.transform, -1.5f, -1f, 1.6f, 0.8f, panel, "onButtonClose");
 		exit.buttonQuit = Build.Button("buttonQuit", panel.transform, 1.5f, -1f, 1.6f, 0.8f, panel, "onButtonQuit");
-		return Host.Prefab(panel);
+		return made["Exit"] = Host.Prefab(panel);
 	}
 
 	// PanelPay: up1 (price, qq, pay and done buttons), up2 (t1..t4 and ten words), check with "circle", close button.
 	public static GameObject Pay()
 	{
+		if (made.TryGetValue("Pay", out GameObject prefab))
+			return prefab;
 		var panel = Root("PanelPay");
 		Backdrop(panel);
 		Build.Sprite("bg", panel.transform, 0f, 0f, 8f, 6f);
@@ -77,12 +84,14 @@ public static class Panels
 		pay.check = check;
 
 		pay.buttonClose = Build.Button("buttonClose", panel.transform, 3.5f, 2.5f, 0.8f, 0.8f, panel, "onButtonClose");
-		return Host.Prefab(panel);
+		return made["Pay"] = Host.Prefab(panel);
 	}
 
 	// PanelLoading: the native-ad frame pLeft (bottom-left) .. pTop (top-right), image -> onButtonImage, ad, ad_kuang.
 	public static GameObject Loading()
 	{
+		if (made.TryGetValue("Loading", out GameObject prefab))
+			return prefab;
 		var panel = Root("PanelLoading");
 		Backdrop(panel);
 		var loading = panel.AddComponent<PanelLoading>();
@@ -104,20 +113,24 @@ public static class Panels
 		var kuang = Build.Sprite("ad_kuang", panel.transform, 0f, 0f, 7.5f, 4.3f, -0.4f);
 		kuang.SetActive(false);
 		loading.ad_kuang = kuang;
-		return Host.Prefab(panel);
+		return made["Loading"] = Host.Prefab(panel);
 	}
 
 	// PanelVideo: the video-ad panel (stand-in component).
 	public static GameObject Video()
 	{
+		if (made.TryGetValue("Video", out GameObject prefab))
+			return prefab;
 		var panel = Root("PanelVideo");
 		panel.AddComponent<PanelVideo>();
-		return Host.Prefab(panel);
+		return made["Video"] = Host.Prefab(panel);
 	}
 
 	// PanelChuo: the score stamp (chuo starts off to the side, turned), heng, text (tk2dTextMesh + MeshRenderer).
 	public static GameObject Chuo()
 	{
+		if (made.TryGetValue("Chuo", out GameObject prefab))
+			return prefab;
 		var panel = Root("PanelChuo");
 		var chuoPanel = panel.AddComponent<PanelChuo>();
 		var chuo = Build.Sprite("chuo", panel.transform, 3f, 2f, 2f, 2f);
@@ -128,12 +141,14 @@ public static class Panels
 		text.AddComponent<tk2dTextMesh>();
 		text.AddComponent<MeshRenderer>();
 		chuoPanel.text = text;
-		return Host.Prefab(panel);
+		return made["Chuo"] = Host.Prefab(panel);
 	}
 
 	// PanelMenuPush: button1/button2 (animated picture buttons -> onButton1/onButton2), pushClose -> onClose.
 	public static GameObject Push(GameObject loadingPrefab)
 	{
+		if (made.TryGetValue("Push", out GameObject prefab))
+			return prefab;
 		var panel = Root("PanelMenuPush");
 		Backdrop(panel);
 		Build.Sprite("bg", panel.transform, 0f, 0f, 7f, 4.5f);
@@ -144,6 +159,6 @@ public static class Panels
 		push.button2 = Build.Button("button2", panel.transform, 1.7f, 0f, 2.6f, 2.6f, panel, "onButton2");
 		push.button2.AddComponent<tk2dSpriteAnimator>();
 		Build.Button("pushClose", panel.transform, 3.2f, 2f, 0.8f, 0.8f, panel, "onClose");
-		return Host.Prefab(panel);
+		return made["Push"] = Host.Prefab(panel);
 	}
 }

@@ -13,6 +13,9 @@ public class JobTests
 	public void Start_keeps_the_persistent_objects_and_plays_the_menu_sounds()
 	{
 		Play.Menu();
+		Play.Run("press start", "wait 1");
+		GameObject.Find("PreLoad").SendMessage("Start");
+		Play.Run("wait 0.5");
 		Assert.Equal("menu", Host.SceneName);
 		foreach (string name in new[] { "locker", "masker", "Android", "AudioManager", "ItselfKeyMonitor", "PreLoad" })
 			Assert.NotNull(GameObject.Find(name));

@@ -94,11 +94,11 @@ static class Play
 	public static Texture2D Check(Transform line) { return line.Find("check").GetComponent<SpriteRenderer>().sprite.texture; }
 	public static Texture2D Draw(Transform line) { return line.Find("draw").GetComponent<SpriteRenderer>().sprite.texture; }
 
-	// The screen point of pixel (x, y) of a line's check mask (the draw texture lies on it, pixel for pixel).
+	// The screen point that PanelDraw maps to pixel (x, y) of a line's check mask (the draw texture lies on it).
 	public static Vector3 Pixel(Transform line, int x, int y)
 	{
 		Texture2D check = Check(line);
-		var local = new Vector3((x + 0.5f - check.width / 2f) / 100f, (y + 0.5f - check.height / 2f) / 100f, 0f);
+		var local = new Vector3((x + 0.25f - check.width / 2f) / 100f, (y + 0.25f - check.height / 2f) / 100f, 0f);
 		return Camera.main.WorldToScreenPoint(line.Find("check").TransformPoint(local));
 	}
 

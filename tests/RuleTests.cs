@@ -15,8 +15,8 @@ public class RuleTests
 		Play.Run("wait 1.5");
 		Texture2D check = Play.Check(line), draw = Play.Draw(line);
 		var r = Play.FirstRegion(line);
-		// a stroke from inside the first region across the border into the next one
-		Play.Run("drag " + Play.Xy(Play.Pixel(line, (r.from + r.to) / 2, r.y)) + " " + Play.Xy(Play.Pixel(line, r.to + 20, r.y)));
+		// a stroke from the region's first pixel across the border into the next region
+		Play.Run("drag " + Play.Xy(Play.Pixel(line, r.from, r.y)) + " " + Play.Xy(Play.Pixel(line, r.to + 20, r.y)));
 		Color region = check.GetPixel(r.from, r.y);
 		int inside = 0;
 		for (int y = 0; y < check.height; y++)
@@ -103,6 +103,7 @@ public class RuleTests
 		Play.WaitFor(() => false, 1.5f);
 		Assert.Empty(ADControl.getInstance().wxList);
 		Assert.Null(Play.Find("buttonWX").GetComponent<Tile>().id);
+		Assert.DoesNotContain(Host.Printed, l => l.Contains("Exception"));
 		Play.Run("press start", "wait 1");
 		Assert.Equal("home", Host.SceneName);
 		MainJson.getInstance().OnlineJson = string.Empty;
