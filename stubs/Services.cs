@@ -95,43 +95,23 @@ public class ADControl
 	public void clickNativeAdReport(int index) { }
 	public void initVideo() { }
 
-	// --- WeChat mini-program list from the online JSON "xcx" array (entries that are not objects are skipped)
+	// --- WeChat mini-program list from the online JSON "xcx" array
 	public void setWX(IList<IJsonNode> wxList)
 	{
 		Dictionary<int, WXxcxClass> list = new Dictionary<int, WXxcxClass>();
-		if (wxList != null)
+		foreach (IJsonNode node in wxList)
 		{
-			foreach (IJsonNode node in wxList)
-			{
-				IDictionary<string, IJsonNode> dict;
-				try { dict = node.asDict(); }
-				catch (System.Exception) { continue; }
-				WXxcxClass wx = new WXxcxClass();
-				wx.id = Read(dict, "id") ?? string.Empty;
-				wx.pic1 = Read(dict, "pic1") ?? string.Empty;
-				wx.pic2 = Read(dict, "pic2") ?? string.Empty;
-				wx.path = Read(dict, "path") ?? string.Empty;
-				IJsonNode force;
-				wx.isForceOpen = dict.TryGetValue("isForceOpen", out force) && force != null && ReadBool(force);
-				wx.isClick = wx.id.Length > 0 && PlayerPrefs.GetInt(wx.id, 0) == 1;
-				list[list.Count] = wx;
-			}
+			IDictionary<string, IJsonNode> dict = node.asDict();
+			WXxcxClass wx = new WXxcxClass();
+			wx.id = dict["id"].AsString();
+			wx.pic1 = dict["pic1"].AsString();
+			wx.pic2 = dict["pic2"].AsString();
+			wx.path = dict["path"].AsString();
+			wx.isForceOpen = dict["isForceOpen"].AsBool();
+			wx.isClick = PlayerPrefs.GetInt(wx.id, 0) == 1;
+			list[list.Count] = wx;
 		}
 		this.wxList = list;
-	}
-
-	private static string Read(IDictionary<string, IJsonNode> dict, string key)
-	{
-		IJsonNode n;
-		if (!dict.TryGetValue(key, out n) || n == null) return null;
-		try { return n.AsString(); }
-		catch (System.Exception) { return null; }
-	}
-
-	private static bool ReadBool(IJsonNode n)
-	{
-		try { return n.AsBool(); }
-		catch (System.Exception) { return false; }
 	}
 
 	// --- menu buttons
