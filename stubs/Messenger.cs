@@ -20,10 +20,6 @@ public static class Messenger
 		if (!listeners.TryGetValue(eventType, out List<Delegate> list)) listeners[eventType] = list = new List<Delegate>();
 		list.Add(handler);
 	}
-	private static void Remove(string eventType, Delegate handler)
-	{
-		if (listeners.TryGetValue(eventType, out List<Delegate> list)) list.Remove(handler);
-	}
 	private static Delegate[] Get(string eventType)
 	{
 		return listeners.TryGetValue(eventType, out List<Delegate> list) ? list.ToArray() : new Delegate[0];
@@ -31,8 +27,6 @@ public static class Messenger
 
 	public static void AddListener(string eventType, Callback handler) { Add(eventType, handler); }
 	public static void AddListener<T>(string eventType, Callback<T> handler) { Add(eventType, handler); }
-	public static void RemoveListener(string eventType, Callback handler) { Remove(eventType, handler); }
-	public static void RemoveListener<T>(string eventType, Callback<T> handler) { Remove(eventType, handler); }
 
 	public static void Broadcast(string eventType)
 	{

@@ -1,7 +1,6 @@
 // Stand-in for the MyJson library (lightszero): Parse builds IJsonNode trees, here over System.Text.Json.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text.Json;
 
 namespace MyJson
@@ -11,7 +10,6 @@ namespace MyJson
 		IList<IJsonNode> AsList();
 		IDictionary<string, IJsonNode> asDict();
 		string AsString();
-		int AsInt();
 		bool AsBool();
 	}
 
@@ -20,7 +18,6 @@ namespace MyJson
 		public IList<IJsonNode> AsList() { throw new InvalidCastException("not a JSON array"); }
 		public IDictionary<string, IJsonNode> asDict() { return this; }
 		public string AsString() { throw new InvalidCastException("not a JSON value"); }
-		public int AsInt() { throw new InvalidCastException("not a JSON value"); }
 		public bool AsBool() { throw new InvalidCastException("not a JSON value"); }
 	}
 
@@ -29,7 +26,6 @@ namespace MyJson
 		public IList<IJsonNode> AsList() { return this; }
 		public IDictionary<string, IJsonNode> asDict() { throw new InvalidCastException("not a JSON object"); }
 		public string AsString() { throw new InvalidCastException("not a JSON value"); }
-		public int AsInt() { throw new InvalidCastException("not a JSON value"); }
 		public bool AsBool() { throw new InvalidCastException("not a JSON value"); }
 	}
 
@@ -43,13 +39,7 @@ namespace MyJson
 		public IList<IJsonNode> AsList() { throw new InvalidCastException("not a JSON array"); }
 		public IDictionary<string, IJsonNode> asDict() { throw new InvalidCastException("not a JSON object"); }
 		public string AsString() { return kind == JsonValueKind.Null ? null : text; }
-		public int AsInt()
-		{
-			if (kind == JsonValueKind.True || kind == JsonValueKind.False) return kind == JsonValueKind.True ? 1 : 0;
-			return (int)double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
-		}
 		public bool AsBool() { return kind == JsonValueKind.True || text == "1" || string.Equals(text, "true", StringComparison.OrdinalIgnoreCase); }
-		public override string ToString() { return text; }
 	}
 
 	public class MyJson

@@ -90,13 +90,10 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
+			return new Sprite { texture = texture, name = texture?.name };
 		}
 	}
 
@@ -159,7 +156,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			if (url != null && (url.StartsWith("http://") || url.StartsWith("https://")))
 			{
 				Task.Run(async () =>
@@ -186,11 +182,9 @@ namespace UnityEngine
 			done = true;
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public void LoadImageIntoTexture(Texture2D texture)
 		{
 			if (!texture.LoadImage(bytes)) Host.Print("LoadImageIntoTexture: the data is not a PNG image");
@@ -243,11 +237,7 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
 		}
 		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-		public static void SetString(string key, string value) { Set(key, value); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public sealed class Resources

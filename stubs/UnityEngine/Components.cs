@@ -126,13 +126,11 @@ namespace UnityEngine
 		private float startedAt;
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public float volume { get; set; } = 1f;
 		public bool isPlaying
 		{
 			get { return playing && clip != null && (loop || Time.time - startedAt < clip.length); }
 		}
 		public void Play() { playing = true; startedAt = Time.time; }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
 	}
 }

@@ -95,15 +95,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed); }
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			foreach (GameObject g in transform.Walk())
-				if (includeInactive || g.activeInHierarchy) list.AddRange(g.GetComponents<T>());
-			return list.ToArray();
-		}
 		public T AddComponent<T>() where T : Component, new()
 		{
 			var c = new T();
@@ -151,9 +143,6 @@ namespace UnityEngine
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public void SendMessageUpwards(string methodName) { go.SendMessageUpwards(methodName); }
@@ -181,9 +170,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool awoken, started, onEnabled;
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time); }
-		public void CancelInvoke() { Host.CancelInvokes(this); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this); }
 	}
 
 	public sealed class Coroutine
@@ -275,7 +262,6 @@ namespace UnityEngine
 
 		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public Transform Find(string name)
 		{
 			Transform t = this;

@@ -222,7 +222,6 @@ namespace UnityEngine
 
 		// ---- invoke and coroutines
 		internal static void AddInvoke(MonoBehaviour mb, string method, float time) { invokes.Add((mb, method, Time.time + time)); }
-		internal static void CancelInvokes(MonoBehaviour mb) { invokes.RemoveAll(i => i.mb == (object)mb); }
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -288,13 +287,10 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
 		WindowsPlayer = 2,
 		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
-		LinuxPlayer = 13,
 	}
 
 	public enum SystemLanguage
@@ -314,29 +310,25 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Return = 13,
 		Escape = 27,
-		Space = 32,
 		A = 97,
 	}
 
 	public sealed class Input
 	{
-		private static bool down, up, held;
+		private static bool down, up;
 		private static KeyCode key;
 		public static Vector3 mousePosition { get; internal set; }
 		internal static void NextFrame() { down = up = false; key = KeyCode.None; }
 		internal static void Press(Vector3 at, bool isDown)
 		{
 			mousePosition = at;
-			if (isDown) { down = true; held = true; } else { up = true; held = false; }
+			if (isDown) { down = true; } else { up = true; }
 		}
 		internal static void Key(KeyCode k) { key = k; }
 		public static bool GetKeyDown(KeyCode k) { return key == k && k != KeyCode.None; }
-		public static bool GetKey(KeyCode k) { return GetKeyDown(k); }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
 	}
 
 	public sealed class Time
@@ -349,8 +341,6 @@ namespace UnityEngine
 	public sealed class Debug
 	{
 		public static void Log(object message) { Host.Print(message?.ToString()); }
-		public static void LogWarning(object message) { Host.Print(message?.ToString()); }
-		public static void LogError(object message) { Host.Print(message?.ToString()); }
 	}
 }
 
@@ -372,7 +362,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static void LoadScene(string sceneName) { Host.RequestScene(sceneName); }
-		public static Scene GetActiveScene() { return new Scene { name = Host.SceneName }; }
 		internal static void RaiseLoaded(string name)
 		{
 			Host.Guard(() => sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single));
