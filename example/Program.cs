@@ -192,7 +192,8 @@ public static class Program
 			go.GetComponent<tk2dUIItem>().Click();
 	}
 
-	// The active objects that can be pressed or tapped, with their screen rectangles (pixels, y up).
+	// The active objects that can be pressed or tapped, with their screen rectangles (pixels, y up),
+	// and the texts shown on the screen.
 	static void Look()
 	{
 		Camera cam = Camera.main;
@@ -200,6 +201,9 @@ public static class Program
 		{
 			if (!g.activeInHierarchy)
 				continue;
+			TextMesh text = g.GetComponent<TextMesh>();
+			if (text != null && text.text.Length > 0)
+				output.Add("  " + g.name + " \"" + text.text + "\"");
 			bool button = g.GetComponent<tk2dButton>() != null && g.GetComponent<tk2dButton>().enabled;
 			bool item = g.GetComponent<tk2dUIItem>() != null && g.GetComponent<tk2dUIItem>().enabled;
 			Collider col = g.GetComponents<Collider>().FirstOrDefault(c => c.enabled && c is BoxCollider);

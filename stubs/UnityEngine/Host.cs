@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		public static string SceneName { get; private set; }
 		public static bool QuitRequested { get; set; }
-		public static bool Echo { get; set; }
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
@@ -97,7 +96,6 @@ namespace UnityEngine
 		public static void Print(string line)
 		{
 			lock (printed) printed.Add(line);
-			if (Echo) Console.WriteLine(line);
 		}
 		public static List<string> Printed { get { lock (printed) return printed.ToList(); } }
 		public static List<string> TakePrinted()
