@@ -187,7 +187,7 @@ namespace UnityEngine
 	}
 
 	// Position, z-rotation and scale composed through the parents (2D: x/y rotation kept but not composed).
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		private Transform _parent;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -272,7 +272,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		internal IEnumerable<GameObject> Walk()
 		{

@@ -8,7 +8,6 @@ public class PanelWX : MonoBehaviour {
 	public GameObject buttonClose;
 
 	private GameObject callback;
-	private string from = string.Empty;
 	private bool isDone = false;
 
 	// Use this for initialization
@@ -33,7 +32,6 @@ public class PanelWX : MonoBehaviour {
 	}
 
 	public void initDelegate (panelClose cb, string from, bool isForceOpen) {
-		this.from = from;
 		isDone = false;
 		PanelCloseCallBack = cb;
 		buttonClose.SetActive (!isForceOpen);
