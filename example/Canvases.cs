@@ -41,7 +41,7 @@ public static class Canvases
 	private static readonly Pic[] Pics = {
 		null,
 		new Pic("CanvasActions1", 7, 3, 2, 1),
-		new Pic("CanvasActions2", 6, 3, 7).A("chexiang", 5),
+		new Pic("CanvasActions2", 6, 3, 7).U(0, "button:an1:onAN1").U(1, "button:an2:onAN2").A("chexiang", 5),
 		new Pic("CanvasActions3", 9, 12, 6, 3).U(10, "button:fish1:onFish1").U(11, "button:fish2:onFish2"),
 		new Pic("CanvasActions4", 6, 6, 1).U(1, "button:snow1:").U(2, "button:snow2:").U(3, "button:snow3:").U(4, "button:snow4:").U(5, "particle"),
 		new Pic("CanvasActions5", 5, 3, 7),

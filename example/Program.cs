@@ -1,6 +1,7 @@
 // Host: the program that plays Unity's part. Builds the scenes, loads "preload", then reads the player's commands
 // from standard input (one a line) and prints the scene's name and what the game printed after each.
 //   press NAME | tap X Y | drag X1 Y1 X2 Y2 | key Escape | wait SECONDS | look | sdk TYPE [STR]
+//   | sdk home NAME [VALUE] | sdk minigame STR (the ad SDK calling in)
 // Options: --data DIR (persistentDataPath, default ./data), --json URL (the online list, default none).
 using System;
 using System.Collections.Generic;
@@ -157,11 +158,17 @@ public static class Program
 				case "sdk":
 					if (w.Length < 2)
 						break;
-					ADControl.getInstance().onPanelRestShow(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : string.Empty);
+					// "home NAME [VALUE]": a menu button's state; for "leftBottom" the SDK hands the icon's picture (blank here).
+					if (w[1] == "home" && w.Length > 2)
+						ADControl.getInstance().onHomeButton(w[2], new object[] { w[2] == "leftBottom" ? Build.PlainSprite(90, 90, Color.white) : w.Length > 3 ? w[3] : string.Empty });
+					else if (w[1] == "minigame" && w.Length > 2)
+						ADControl.getInstance().onMiniGame(w[2]);
+					else
+						ADControl.getInstance().onPanelRestShow(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : string.Empty);
 					Wait(Settle);
 					return;
 			}
-			output.Add("? " + line + "  (press NAME | tap X Y | drag X1 Y1 X2 Y2 | key Escape | wait SECONDS | look | sdk TYPE [STR])");
+			output.Add("? " + line + "  (press NAME | tap X Y | drag X1 Y1 X2 Y2 | key Escape | wait SECONDS | look | sdk TYPE [STR] | sdk home NAME [VALUE] | sdk minigame STR)");
 		}
 		catch (FormatException)
 		{

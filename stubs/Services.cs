@@ -74,7 +74,7 @@ public class ADControl
 	public bool IsShowWX { get { return wxList != null && wxList.Count > 0; } }
 	public int VideoPercent { get { return 0; } }
 	public bool IsPay { get; set; }
-	public bool IsShowPay { get; set; }
+	public bool IsShowPay { get; set; } = true;   // pay is offered (the menu may show its pay button); it still answers unpaid
 	public string PayValue { get { return "6"; } }
 	public string PayQQ { get { return "800000000"; } }
 	public string PayUserID { get { return "0"; } }

@@ -219,6 +219,17 @@ public class JobTests
 	}
 
 	[Fact]
+	public void Picture_two_done_pauses_and_resumes_its_first_two_animations_on_a_tap()
+	{
+		Play.OpenPicture(2);
+		tk2dSpriteAnimator an1 = Play.Find("an1").GetComponent<tk2dSpriteAnimator>(), an2 = Play.Find("an2").GetComponent<tk2dSpriteAnimator>();
+		Play.Run("press an1", "press an2");
+		Assert.True(an1.Paused && an2.Paused);
+		Play.Run("press an1");
+		Assert.False(an1.Paused);
+	}
+
+	[Fact]
 	public void Every_picture_opens_colours_and_closes_and_unlocks_the_next()
 	{
 		for (int n = 1; n <= 22; n++)
@@ -257,6 +268,21 @@ public class JobTests
 		Play.Run("press buttonClose", "wait 0.2");
 		Assert.Null(Play.Find("PanelPay(Clone)"));
 		Assert.Equal(Play.Find("PanelMenu"), keyMonitor.getInstance().CurrentReceiver);
+	}
+
+	[Fact]
+	public void Sdk_home_buttons_show_the_menu_buttons_and_switch_the_music()
+	{
+		Play.Menu();
+		Play.Run("sdk home leftTop 1", "press buttonParent");
+		Assert.True(Play.Printed("ShowParentsCenter"));
+		Play.Run("sdk home rightTop2 1", "press buttonPay");
+		Assert.NotNull(Play.Find("PanelPay(Clone)"));
+		Play.Run("press buttonClose", "sdk home bg 0");
+		Assert.False(Source("bg").isPlaying);
+		Play.Run("sdk minigame success");
+		Assert.Null(keyMonitor.getInstance().CurrentReceiver);
+		Assert.False(Source("common1").isPlaying);
 	}
 
 	[Fact]

@@ -35,6 +35,7 @@ static class Play
 		Host.QuitRequested = false;
 		AndroidControl.SetPaid(false);
 		ADControl.getInstance().IsPay = false;
+		ADControl.getInstance().IsShowPay = true;
 		ADControl.getInstance().IsShow = false;
 		ADControl.getInstance().wxList.Clear();
 		Exchange.bgSound = Exchange.effectSound = 1;
