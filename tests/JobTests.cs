@@ -198,21 +198,27 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Reopened_picture_loads_the_saved_drawing_and_lets_the_parts_move()
+	public void Reopened_picture_loads_the_saved_drawing_and_lets_the_parts_move_once_all_are_coloured()
 	{
 		Play.OpenPicture(1);
-		Play.ColourPart(2);
-		Play.Run("press back", "wait 4", "press back", "press buttonQuit", "wait 0.5");
-		Assert.Equal("home", Host.SceneName);
-
-		Play.Run("press Canvas1", "wait 3.5");
-		Transform line = Play.Line(2, 1);
-		Assert.True(Play.Painted(Play.Draw(line)) > 0);
-
 		Transform item = Play.Find("item3").transform;
 		Vector3 from = item.position;
 		string at = Play.Xy(Camera.main.WorldToScreenPoint(Play.Line(3, 1).GetComponent<Collider>().bounds.center));
-		Play.Run("drag " + at + " " + at.Split(' ')[0] + " " + (float.Parse(at.Split(' ')[1], System.Globalization.CultureInfo.InvariantCulture) + 20));
+		string up = at + " " + at.Split(' ')[0] + " " + (float.Parse(at.Split(' ')[1], System.Globalization.CultureInfo.InvariantCulture) + 20);
+		Play.Run("drag " + up);
+		Assert.Equal(from, item.position);   // nothing coloured yet: the parts stay put
+
+		Play.ColourAllParts();
+		Assert.Equal("winCanvas1", GameObject.Find("AudioManager").transform.Find("canvasEffect").GetComponent<AudioSource>().clip.name);
+		Play.Run("press back", "press buttonQuit", "wait 0.5");
+		Assert.True(Play.Printed("finish_scene scene1"));
+		Assert.Equal(1, PlayerPrefs.GetInt("map1Canvas2", 0));
+
+		Play.Run("press Canvas1", "wait 3.5");
+		Assert.True(Play.Painted(Play.Draw(Play.Line(2, 1))) > 0);
+		item = Play.Find("item3").transform;
+		from = item.position;
+		Play.Run("drag " + up);
 		Assert.True(item.position.y > from.y);
 		ItemMove move = item.GetComponent<ItemMove>();
 		Assert.InRange(item.position.y, move.height.y, move.height.x);
@@ -223,6 +229,9 @@ public class JobTests
 	{
 		Play.OpenPicture(2);
 		tk2dSpriteAnimator an1 = Play.Find("an1").GetComponent<tk2dSpriteAnimator>(), an2 = Play.Find("an2").GetComponent<tk2dSpriteAnimator>();
+		Play.Run("press an1");
+		Assert.False(an1.Paused);   // not done yet
+		Play.ColourAllParts();
 		Play.Run("press an1", "press an2");
 		Assert.True(an1.Paused && an2.Paused);
 		Play.Run("press an1");
@@ -230,7 +239,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Every_picture_opens_colours_and_closes_and_unlocks_the_next()
+	public void Every_picture_opens_colours_closes_and_loads_its_drawing_back()
 	{
 		for (int n = 1; n <= 22; n++)
 		{
@@ -243,8 +252,11 @@ public class JobTests
 			Play.Run("press buttonQuit", "wait 0.5");
 			Assert.Equal("home", Host.SceneName);
 			Assert.True(Play.Printed("StatisticsTime score_scene Canvas" + n + " "), "picture " + n);
-			if (n < 22) Assert.Equal(1, PlayerPrefs.GetInt("map1Canvas" + (n + 1), 0));
+			Assert.False(Play.Printed("finish_scene"), "picture " + n + " counts as done with one part coloured");
 			Assert.True(GameObject.Find("AudioManager").transform.Find("bg").GetComponent<AudioSource>().isPlaying);
+
+			Play.Run("press Canvas" + n, "wait 3.5");
+			Assert.True(Play.Painted(Play.Draw(Play.Line(1, 1))) > 0, "picture " + n + " did not load its drawing");
 		}
 	}
 

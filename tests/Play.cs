@@ -84,8 +84,11 @@ static class Play
 	public static void Tap(GameObject go) { Run("tap " + Xy(Camera.main.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center))); }
 
 	// From the menu to picture n, as the player goes: start, the map, the picture's button, the loading panel.
+	// The picture starts uncoloured: the tests share one data folder, so its saved drawings are removed first.
 	public static void OpenPicture(int n)
 	{
+		string saved = Path.Combine(Application.persistentDataPath, "map1", "Canvas" + n);
+		if (Directory.Exists(saved)) Directory.Delete(saved, true);
 		Menu();
 		Run("press start", "wait 1", "press Canvas" + n, "wait 3.5");
 		Assert.Equal("colorGame" + n, Host.SceneName);
@@ -125,6 +128,16 @@ static class Play
 		int w = r.to - r.from;
 		Run("drag " + Xy(Pixel(line, r.from + w / 4, r.y)) + " " + Xy(Pixel(line, r.to - w / 4, r.y)));
 		return line;
+	}
+
+	// Colours every part of the open picture in turn, going back after each as the player does.
+	public static void ColourAllParts()
+	{
+		for (int i = 1; Find("item" + i) != null; i++)
+		{
+			ColourPart(i);
+			Run("press back", "wait 4");
+		}
 	}
 
 	// A small web server on 127.0.0.1 for the online list: json for any path, a blank PNG for *.png.

@@ -58,6 +58,13 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void Picture_eleven_on_a_wide_screen_leaves_its_sixth_part_in_its_own_place()
+	{
+		Play.OpenPicture(11);
+		Assert.Equal(-1.4f, Play.Find("item6").transform.localPosition.x, 3);   // the host's grid: part 6 in the second column
+	}
+
+	[Fact]
 	public void Pay_quiz_wrong_answer_fails_and_only_a_test_can_make_the_service_answer_paid()
 	{
 		Play.Menu();
@@ -94,7 +101,7 @@ public class RuleTests
 	[InlineData("http://127.0.0.1:9/none", null)]
 	[InlineData("not a url", null)]
 	[InlineData("list", "{\"xcx\": [")]
-	public void Online_list_stays_empty_when_the_list_cannot_be_had(string url, string badJson)
+	public void Online_list_stays_empty_when_the_list_cannot_be_had_and_is_asked_again_on_the_map(string url, string badJson)
 	{
 		using System.Net.HttpListener server = badJson == null ? null : Play.Serve(badJson);
 		Play.Menu();
@@ -104,8 +111,16 @@ public class RuleTests
 		Assert.Empty(ADControl.getInstance().wxList);
 		Assert.Null(Play.Find("buttonWX").GetComponent<Tile>().id);
 		Assert.DoesNotContain(Host.Printed, l => l.Contains("Exception"));
-		Play.Run("press start", "wait 1");
-		Assert.Equal("home", Host.SceneName);
+
+		// the map asks again, and a good list is taken then
+		server?.Close();
+		using (Play.Serve("{\"xcx\":[{\"id\":\"wxR\",\"pic1\":\"" + Play.Url + "r.png\",\"pic2\":\"" + Play.Url + "r.png\",\"path\":\"pages/r\",\"isForceOpen\":false}]}"))
+		{
+			MainJson.getInstance().OnlineJson = Play.Url + "list";
+			Play.Run("press start", "wait 1");
+			Assert.Equal("home", Host.SceneName);
+			Assert.True(Play.WaitFor(() => ADControl.getInstance().wxList.Count == 1));
+		}
 		MainJson.getInstance().OnlineJson = string.Empty;
 	}
 }

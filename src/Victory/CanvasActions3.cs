@@ -278,7 +278,7 @@ public class CanvasActions3 : MonoBehaviour {
 			for (int j = 1; j <= child; j++) {
 				if (Application.platform == RuntimePlatform.Android) {
 					url = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString () + "/" + j.ToString () + ".png";
-				} else if (Application.platform == RuntimePlatform.IPhonePlayer) {
+				} else {
 					url = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString () + "/" + j.ToString () + ".png";
 				}
 
@@ -296,7 +296,7 @@ public class CanvasActions3 : MonoBehaviour {
 						www.LoadImageIntoTexture (childLink.Find ("draw").GetComponent<SpriteRenderer> ().sprite.texture);						
 					}
 				} else { 
-					listBeenColor ["item" + i.ToString ()] = 1;					
+					listBeenColor ["item" + i.ToString ()] = 0;					
 				}
 			}
 		}

@@ -46,7 +46,7 @@ public class CanvasActions11 : MonoBehaviour
                 , 0);
             itemGO[2].transform.localPosition = new Vector3(itemGO[2].transform.localPosition.x / UIadaptation.getOnly(), itemGO[2].transform.localPosition.y
                , 0);
-            itemGO[5].transform.localPosition = new Vector3(itemGO[2].transform.localPosition.x / UIadaptation.getOnly(), itemGO[5].transform.localPosition.y
+            itemGO[5].transform.localPosition = new Vector3(itemGO[5].transform.localPosition.x / UIadaptation.getOnly(), itemGO[5].transform.localPosition.y
                , 0);
         }
         else
@@ -353,7 +353,7 @@ public class CanvasActions11 : MonoBehaviour
                     url = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName +
                     "/item" + i.ToString() + "/" + j.ToString() + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     url = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName +
                     "/item" + i.ToString() + "/" + j.ToString() + ".png";
@@ -380,7 +380,7 @@ public class CanvasActions11 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i.ToString()] = 1;
+                    listBeenColor["item" + i.ToString()] = 0;
                 }
             }
         }

@@ -317,7 +317,7 @@ public class CanvasActions12 : MonoBehaviour
                     url = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName +
                     "/item" + i.ToString() + "/" + j.ToString() + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     url = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName +
                     "/item" + i.ToString() + "/" + j.ToString() + ".png";
@@ -343,7 +343,7 @@ public class CanvasActions12 : MonoBehaviour
 				}
 				else
 				{
-					listBeenColor ["item" + i.ToString ()] = 1;
+					listBeenColor ["item" + i.ToString ()] = 0;
 				}
 			}
 		}

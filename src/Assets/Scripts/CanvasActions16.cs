@@ -249,7 +249,7 @@ public class CanvasActions16 : MonoBehaviour
 				{
 					dataPath = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png";
 				}
-				else if (Application.platform == RuntimePlatform.WindowsPlayer)
+				else
 				{
 					dataPath = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png";
 				}
@@ -267,7 +267,7 @@ public class CanvasActions16 : MonoBehaviour
 				}
 				else
 				{
-					listBeenColor["item" + i.ToString()] = 1;
+					listBeenColor["item" + i.ToString()] = 0;
 				}
 			}
 		}

@@ -246,7 +246,7 @@ public class CanvasActions17 : MonoBehaviour
 				{
 					dataPath = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png";
 				}
-				else if (Application.platform == RuntimePlatform.WindowsPlayer)
+				else
 				{
 					dataPath = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png";
 				}
@@ -264,7 +264,7 @@ public class CanvasActions17 : MonoBehaviour
 				}
 				else
 				{
-					listBeenColor["item" + i.ToString()] = 1;
+					listBeenColor["item" + i.ToString()] = 0;
 				}
 			}
 		}

@@ -242,7 +242,7 @@ public class CanvasActions18 : MonoBehaviour
 				{
 					dataPath = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png";
 				}
-				else if (Application.platform == RuntimePlatform.WindowsPlayer)
+				else
 				{
 					dataPath = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png";
 				}
@@ -260,7 +260,7 @@ public class CanvasActions18 : MonoBehaviour
 				}
 				else
 				{
-					listBeenColor["item" + i.ToString()] = 1;
+					listBeenColor["item" + i.ToString()] = 0;
 				}
 			}
 		}

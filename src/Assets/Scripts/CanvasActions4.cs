@@ -209,7 +209,7 @@ public class CanvasActions4 : MonoBehaviour{
                 if(Application.platform == RuntimePlatform.Android){
                     fullPath = "file://"+ Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i+"/"+j+".png";
                 }
-                else if(Application.platform == RuntimePlatform.WindowsEditor){
+                else{
                     fullPath = "file:///"+ Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i+"/"+j+".png";
                 }
                 Transform itemTran = wenziGO.transform.Find("line"+j);
@@ -225,7 +225,7 @@ public class CanvasActions4 : MonoBehaviour{
                     }
                 }
                 else{
-                    listBeenColor["item"+i]=1;
+                    listBeenColor["item"+i]=0;
                 }
             }
         }

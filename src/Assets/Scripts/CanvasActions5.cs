@@ -224,7 +224,7 @@ public class CanvasActions5 : MonoBehaviour{
                 if(Application.platform == RuntimePlatform.Android){
                     fullPath = "file://"+ Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i+"/"+j+".png";
                 }
-                else if(Application.platform == RuntimePlatform.WindowsEditor){
+                else{
                     fullPath = "file:///"+ Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i+"/"+j+".png";
                 }
                 Transform itemTran = wenziGO.transform.Find("line"+j);
@@ -240,7 +240,7 @@ public class CanvasActions5 : MonoBehaviour{
                     }
                 }
                 else{
-                    listBeenColor["item"+i]=1;
+                    listBeenColor["item"+i]=0;
                 }
             }
         }

@@ -87,6 +87,7 @@ public class MainJson{
 				Callback(state);
 			}
 		}catch(Exception){
+			state = State.FAIL;
 		}
 	}
 }

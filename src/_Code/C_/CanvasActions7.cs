@@ -261,7 +261,7 @@ public class CanvasActions7 : MonoBehaviour
    {
     if(Application.platform == RuntimePlatform.Android)
      path = "file://"+Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i+"/"+j+".png";
-    else if(Application.platform == RuntimePlatform.WindowsEditor)
+    else
      path = "file:///"+Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i+"/"+j+".png";
     Transform childTemp = goTemp.transform.Find("line"+j);
     normal.Add(childTemp.Find("normal").GetComponent<tk2dSprite>());
@@ -275,7 +275,7 @@ public class CanvasActions7 : MonoBehaviour
     }
     else
     {
-     listBeenColor["item"+i.ToString()] = 1;
+     listBeenColor["item"+i.ToString()] = 0;
     }
    }
   }

@@ -305,7 +305,7 @@ public class CanvasActions13 : MonoBehaviour
                 {
                     tempStr = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsPlayer)
+                else
                 {
                     tempStr = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
@@ -337,7 +337,7 @@ public class CanvasActions13 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i] = 1;
+                    listBeenColor["item" + i] = 0;
                 }
             }
         }

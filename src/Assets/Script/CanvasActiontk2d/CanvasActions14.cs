@@ -321,7 +321,7 @@ public class CanvasActions14 : MonoBehaviour
                 {
                     tempStr = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsPlayer)
+                else
                 {
                     tempStr = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
@@ -353,7 +353,7 @@ public class CanvasActions14 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i] = 1;
+                    listBeenColor["item" + i] = 0;
                 }
             }
         }

@@ -302,7 +302,7 @@ public class CanvasActions15 : MonoBehaviour
                 {
                     tempStr = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsPlayer)
+                else
                 {
                     tempStr = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
@@ -334,7 +334,7 @@ public class CanvasActions15 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i] = 1;
+                    listBeenColor["item" + i] = 0;
                 }
             }
         }

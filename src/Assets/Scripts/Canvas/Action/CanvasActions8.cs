@@ -254,7 +254,7 @@ public class CanvasActions8 : MonoBehaviour {
                 {
                     path = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     path = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
@@ -276,7 +276,7 @@ public class CanvasActions8 : MonoBehaviour {
                     }
                 }
                 else {
-                    listBeenColor["item" + i] = 1;
+                    listBeenColor["item" + i] = 0;
                 }
             }
         }

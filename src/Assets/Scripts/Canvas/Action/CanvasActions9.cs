@@ -271,7 +271,7 @@ public class CanvasActions9 : MonoBehaviour {
                 {
                     path = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     path = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i + "/" + j + ".png";
                 }
@@ -292,7 +292,7 @@ public class CanvasActions9 : MonoBehaviour {
                     }
                 }
                 else {
-                    listBeenColor["item" + i] = 1;
+                    listBeenColor["item" + i] = 0;
                 }
             }
         }

@@ -296,7 +296,7 @@ public class CanvasActions1 : MonoBehaviour {
 				{
 					path = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item"+i+"/"+j+".png";
 				} 
-				else if (Application.platform == RuntimePlatform.WindowsEditor)
+				else
 				{
 					path = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item"+i+"/"+j+".png";
 				} 
@@ -315,7 +315,7 @@ public class CanvasActions1 : MonoBehaviour {
 				} 
 				else 
 				{
-					listBeenColor ["item" + i] = 1;
+					listBeenColor ["item" + i] = 0;
 				}
 			}
 		}checkAll (true);

@@ -176,7 +176,7 @@ public	GameObject[] actionAdd;
 				if (Application.platform == RuntimePlatform.Android){	
 					url = "file://"+Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i.ToString()+"/"+index.ToString()+".png";
 				}
-				else if (Application.platform == RuntimePlatform.WindowsEditor){ 	
+				else{ 	
 					url = "file:///"+Application.persistentDataPath+"/map1/"+Exchange.CanvasName+"/item"+i.ToString()+"/"+index.ToString()+".png";
 				}
 				Transform nowInto = nowFind.transform.Find("line"+index.ToString());
@@ -191,7 +191,7 @@ public	GameObject[] actionAdd;
 						www.LoadImageIntoTexture(nowInto.Find("draw").GetComponent<SpriteRenderer> ().sprite.texture);
 					}
 				}else{
-					listBeenColor["item"+i.ToString()] = 1;
+					listBeenColor["item"+i.ToString()] = 0;
 				}
 			}
 		}

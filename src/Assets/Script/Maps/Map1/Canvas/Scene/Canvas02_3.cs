@@ -308,7 +308,7 @@ public class CanvasActions2 : MonoBehaviour
                 {
                     pathRead = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + j.ToString() + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     pathRead = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + j.ToString() + ".png";
 
@@ -331,7 +331,7 @@ public class CanvasActions2 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i.ToString()] = 1;
+                    listBeenColor["item" + i.ToString()] = 0;
 
                 }
 

@@ -291,7 +291,7 @@ public class CanvasActions19 : MonoBehaviour
                 {
                     pathRead = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + j.ToString() + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     pathRead = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + j.ToString() + ".png";
 
@@ -313,7 +313,7 @@ public class CanvasActions19 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i.ToString()] = 1;
+                    listBeenColor["item" + i.ToString()] = 0;
 
                 }
 

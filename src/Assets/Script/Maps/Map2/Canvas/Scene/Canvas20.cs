@@ -287,7 +287,7 @@ public class CanvasActions20 : MonoBehaviour
                 {
                     pathRead = "file://" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + j.ToString() + ".png";
                 }
-                else if (Application.platform == RuntimePlatform.WindowsEditor)
+                else
                 {
                     pathRead = "file:///" + Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + j.ToString() + ".png";
 
@@ -309,7 +309,7 @@ public class CanvasActions20 : MonoBehaviour
                 }
                 else
                 {
-                    listBeenColor["item" + i.ToString()] = 1;
+                    listBeenColor["item" + i.ToString()] = 0;
 
                 }
 
