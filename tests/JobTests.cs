@@ -209,7 +209,7 @@ public class JobTests
 		Assert.Equal(from, item.position);   // nothing coloured yet: the parts stay put
 
 		Play.ColourAllParts();
-		Assert.Equal("winCanvas1", GameObject.Find("AudioManager").transform.Find("canvasEffect").GetComponent<AudioSource>().clip.name);
+		Assert.Equal("winCanvas1", Source("canvasEffect").clip.name);
 		Play.Run("press back", "press buttonQuit", "wait 0.5");
 		Assert.True(Play.Printed("finish_scene scene1"));
 		Assert.Equal(1, PlayerPrefs.GetInt("map1Canvas2", 0));
