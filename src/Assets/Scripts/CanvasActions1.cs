@@ -68,12 +68,12 @@ public class CanvasActions1 : MonoBehaviour {
 
 	public void checkAll(bool isLoad = false)
 	{
-		int ai = 0;
+		int count = 0;
 		foreach (KeyValuePair<string,int> kv in listBeenColor)
 		{
 			if (kv.Value == 1)
 			{
-				ai++;
+				count++;
 				if (listAction.ContainsKey (kv.Key)) 
 				{
 					int[] tempInt = listAction [kv.Key];
@@ -107,7 +107,7 @@ public class CanvasActions1 : MonoBehaviour {
 				}
 			}
 		}
-		if (ai == listBeenColor.Count) 
+		if (count == listBeenColor.Count) 
 		{
 			if (isAllDone) 
 			{
@@ -136,13 +136,13 @@ public class CanvasActions1 : MonoBehaviour {
 		{
 			onNormalAll ();
 		}
-		int ak = 0;
+		int count = 0;
 		int iName = int.Parse (itemName.Substring (4, itemName.Length - 4));
 		foreach (KeyValuePair<string,int> kv in listBeenColor)
 		{
 			if (kv.Value == 1)
 			{
-				ak++;
+				count++;
 				if (listAction.ContainsKey (kv.Key)) 
 				{
 					int[] tempInt = listAction [kv.Key];
@@ -178,7 +178,7 @@ public class CanvasActions1 : MonoBehaviour {
 				}
 			}
 		}
-		if (ak == listBeenColor.Count) 
+		if (count == listBeenColor.Count) 
 		{
 			pauseUltra ();
 		} 

@@ -82,12 +82,12 @@ public class CanvasActions11 : MonoBehaviour
     public void checkAll(bool isLoad = false)
     {
         //遍历 满足条件 则相应播动画
-        int a = 0;
+        int count = 0;
         foreach (KeyValuePair<string, int> kvp in listBeenColor)
         {
             if (kvp.Value == 1)
             {
-                a++;
+                count++;
                 //遍历动画组 播放相应item动画
                 if (listAction.ContainsKey(kvp.Key) == true)
                 {
@@ -153,7 +153,7 @@ public class CanvasActions11 : MonoBehaviour
 
             }
         }
-        if (a == listBeenColor.Count)//颜色上完后
+        if (count == listBeenColor.Count)//颜色上完后
         {
             if (isAllDone == true)
             {
@@ -186,13 +186,13 @@ public class CanvasActions11 : MonoBehaviour
             onNormalAll();
         }
         //暂停 除了被点击的
-        int a = 0;
+        int count = 0;
         int snowItem = int.Parse(itemName.Substring(4, itemName.Length - 4));
         foreach (KeyValuePair<string, int> kvp in listBeenColor)
         {
             if (kvp.Value == 1)
             {
-                a++;
+                count++;
                 //遍历动画组
                 if (listAction.ContainsKey(kvp.Key) == true)
                 {
@@ -243,7 +243,7 @@ public class CanvasActions11 : MonoBehaviour
                 }
             }
         }
-        if (a == listBeenColor.Count)//颜色上完后
+        if (count == listBeenColor.Count)//颜色上完后
         {
             pauseUltra();
         }
@@ -297,13 +297,13 @@ public class CanvasActions11 : MonoBehaviour
     public void Dispose()
     {
         //幼儿园接口  小朋友修改次数  小朋友相应场景修改得星
-        int score2 = 0;
+        int sum = 0;
         for (int i = 1; i <= itemGO.Length; i++)
         {
-            score2 = score2 + PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
+            sum = sum + PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
         }
-        float scores = ((float)score2 / itemGO.Length);
-        int score = Mathf.RoundToInt(scores);
+        float average = ((float)sum / itemGO.Length);
+        int score = Mathf.RoundToInt(average);
         UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, score);
 
 
@@ -322,10 +322,10 @@ public class CanvasActions11 : MonoBehaviour
         listBeenColor = null;
         if (isAllDone == true)
         {
-            int canvasIdeng = int.Parse(Exchange.CanvasName.Replace("Canvas", string.Empty));
-            UnityControl.Statistics("finish_scene", "scene" + canvasIdeng);
-            if (canvasIdeng <= Exchange.maxCanvasMap - 1)
-                PlayerPrefs.SetInt(Exchange.MapName + "Canvas" + (canvasIdeng + 1), 1);
+            int canvasNumber = int.Parse(Exchange.CanvasName.Replace("Canvas", string.Empty));
+            UnityControl.Statistics("finish_scene", "scene" + canvasNumber);
+            if (canvasNumber <= Exchange.maxCanvasMap - 1)
+                PlayerPrefs.SetInt(Exchange.MapName + "Canvas" + (canvasNumber + 1), 1);
         }
         else
         {

@@ -79,12 +79,12 @@ public class CanvasActions12 : MonoBehaviour
 	public void checkAll(bool isLoad=false)
 	{
 		//遍历 满足条件 则相应播动画
-		int a=0;
+		int count=0;
 		foreach (KeyValuePair<string,int> kvp in listBeenColor) 
 		{
 			if(kvp.Value==1)
 			{
-				a++;
+				count++;
 				if (kvp.Key.Equals ("item5")==true)
 				{
 					if(DOTween.IsTweening(itemGO[4].transform)==true)
@@ -135,7 +135,7 @@ public class CanvasActions12 : MonoBehaviour
 				}
 			}
 		}
-		if(a==listBeenColor.Count)
+		if(count==listBeenColor.Count)
 		{
 			if(isAllDone==true)
 			{
@@ -168,14 +168,14 @@ public class CanvasActions12 : MonoBehaviour
 			onNormalAll();
 		}
 		//暂停 除了被点击的
-		int a = 0;
+		int count = 0;
 		int snowItem = int.Parse(itemName.Substring(4, itemName.Length - 4));
 
 		foreach (KeyValuePair<string, int> kvp in listBeenColor) 
 		{
 			if(kvp.Value==1) 
 			{
-				a++;
+				count++;
 				//遍历动画组
 				if(listAction.ContainsKey(kvp.Key)==true)
 				{
@@ -222,7 +222,7 @@ public class CanvasActions12 : MonoBehaviour
 				}
 			}
 		}
-		if (a == listBeenColor.Count)//颜色上完后
+		if (count == listBeenColor.Count)//颜色上完后
 		{
 			pauseUltra();
 		}
@@ -260,13 +260,13 @@ public class CanvasActions12 : MonoBehaviour
 	public void Dispose()
 	{
         //幼儿园接口  小朋友修改次数  小朋友相应场景修改得星
-        int score2 = 0;
+        int sum = 0;
         for (int i = 1; i <= itemGO.Length; i++)
         {
-            score2 = score2 + PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
+            sum = sum + PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
         }
-        float scores = ((float)score2 / itemGO.Length);
-        int score = Mathf.RoundToInt(scores);
+        float average = ((float)sum / itemGO.Length);
+        int score = Mathf.RoundToInt(average);
         UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, score);
 
 
@@ -287,10 +287,10 @@ public class CanvasActions12 : MonoBehaviour
 		}
 		if (isAllDone == true)
 		{
-			int canvasIdeng = int.Parse (Exchange.CanvasName.Replace ("Canvas", string.Empty));
-			UnityControl.Statistics ("finish_scene", "scene" + canvasIdeng);
-			if (canvasIdeng <= Exchange.maxCanvasMap -1)
-				PlayerPrefs.SetInt (Exchange.MapName + "Canvas" + (canvasIdeng+1), 1);
+			int canvasNumber = int.Parse (Exchange.CanvasName.Replace ("Canvas", string.Empty));
+			UnityControl.Statistics ("finish_scene", "scene" + canvasNumber);
+			if (canvasNumber <= Exchange.maxCanvasMap -1)
+				PlayerPrefs.SetInt (Exchange.MapName + "Canvas" + (canvasNumber+1), 1);
 		} 
 		else 
 		{

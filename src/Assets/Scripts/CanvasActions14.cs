@@ -262,8 +262,8 @@ public class CanvasActions14 : MonoBehaviour
             totalStars += PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i, 60);
 
         float starsMean = (float)totalStars / itemGO.Length;
-        int starsMean2 = Mathf.RoundToInt(starsMean);
-        UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, starsMean2);
+        int score = Mathf.RoundToInt(starsMean);
+        UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, score);
         #endregion
 
         #region Dispose

@@ -192,9 +192,9 @@ public class CanvasActions17 : MonoBehaviour
         {
             sumColor += PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
         }
-        float sumColor2 = (float)sumColor / (float)itemGO.Length;
-        int sumColor3 = Mathf.RoundToInt(sumColor2);
-        UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, sumColor3);
+        float average = (float)sumColor / (float)itemGO.Length;
+        int score = Mathf.RoundToInt(average);
+        UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, score);
         action = null;
 
 		itemGO = null;
@@ -255,11 +255,11 @@ public class CanvasActions17 : MonoBehaviour
 				if (File.Exists(Application.persistentDataPath + "/map1/" + Exchange.CanvasName + "/item" + i.ToString() + "/" + l.ToString() + ".png"))
 				{
 					listBeenColor["item" + i.ToString()] = 1;
-					WWW w3 = new WWW(dataPath);
-					while (!w3.isDone) { }
-					if (w3.error == null)
+					WWW www = new WWW(dataPath);
+					while (!www.isDone) { }
+					if (www.error == null)
 					{
-						w3.LoadImageIntoTexture(line.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
+						www.LoadImageIntoTexture(line.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
 					}
 				}
 				else

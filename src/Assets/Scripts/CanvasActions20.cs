@@ -226,16 +226,16 @@ public class CanvasActions20 : MonoBehaviour
     //销毁
     public void Dispose()
     {
-        int data = 0;
+        int sum = 0;
 
         for (int i = 1; i <= itemGO.Length; i++)
         {
-            data += PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
+            sum += PlayerPrefs.GetInt("ck_" + Exchange.CanvasName + "_item" + i.ToString(), 60);
         }
 
-        float a = ((float)data / (float)(itemGO.Length));
+        float average = ((float)sum / (float)(itemGO.Length));
 
-        int point = Mathf.RoundToInt(a);
+        int point = Mathf.RoundToInt(average);
 
         UnityControl.StatisticsTime("score_scene", Exchange.CanvasName, point);
 

@@ -139,8 +139,8 @@ public	GameObject[] actionAdd;
 		for(int i = 1;i<= itemGO.Length ;i++){
 			corCount += PlayerPrefs.GetInt("ck_"+Exchange.CanvasName+"_item"+i.ToString(),60);
 		}
-		float remark = (float)corCount/(float)itemGO.Length;
-		int correctRateInt = (int)Mathf.RoundToInt(remark);
+		float average = (float)corCount/(float)itemGO.Length;
+		int correctRateInt = Mathf.RoundToInt(average);
 		UnityControl.StatisticsTime("score_scene",Exchange.CanvasName,correctRateInt);
 		action = null;
 		itemGO = null;

@@ -236,13 +236,13 @@ public class CanvasActions3 : MonoBehaviour {
 	}
 
 	public void Dispose(){
-		int hadColor = 0;
+		int sum = 0;
 		for (int i = 1; i <= itemGO.Length; i++) {
-			hadColor += PlayerPrefs.GetInt ("ck_" + Exchange.CanvasName + "_item" + i,60);
+			sum += PlayerPrefs.GetInt ("ck_" + Exchange.CanvasName + "_item" + i,60);
 		}
-		float hadColors = (float)hadColor / (float)itemGO.Length;
-		int wan = Mathf.RoundToInt (hadColors);
-		UnityControl.StatisticsTime ("score_scene", Exchange.CanvasName,wan);
+		float average = (float)sum / (float)itemGO.Length;
+		int score = Mathf.RoundToInt (average);
+		UnityControl.StatisticsTime ("score_scene", Exchange.CanvasName,score);
 
 		action = null;
 		itemGO = null;
@@ -256,10 +256,10 @@ public class CanvasActions3 : MonoBehaviour {
 
 		if (isAllDone) {			
 			string sceneNow = Exchange.CanvasName.Replace ("Canvas", string.Empty);			
-			int nextCanvas = int.Parse(sceneNow);
-			UnityControl.Statistics ("finish_scene",  "scene" + nextCanvas);
-			if (nextCanvas <= Exchange.maxCanvasMap - 1) {				
-				PlayerPrefs.SetInt (Exchange.MapName + "Canvas" + (nextCanvas + 1).ToString (), 1);
+			int canvasNumber = int.Parse(sceneNow);
+			UnityControl.Statistics ("finish_scene",  "scene" + canvasNumber);
+			if (canvasNumber <= Exchange.maxCanvasMap - 1) {				
+				PlayerPrefs.SetInt (Exchange.MapName + "Canvas" + (canvasNumber + 1).ToString (), 1);
 			}			
 		} else {
 			

@@ -183,7 +183,7 @@ public class CanvasActions5 : MonoBehaviour{
         for(int i = 1; i <= itemGO.Length; i++){
             num += PlayerPrefs.GetInt("ck_"+Exchange.CanvasName+"_item"+i,60);
         }
-        float score = (float)((float)num/(float)itemGO.Length);
+        float score = (float)num/(float)itemGO.Length;
         int final_score = Mathf.RoundToInt(score);
         UnityControl.StatisticsTime("score_scene",Exchange.CanvasName,final_score);
         

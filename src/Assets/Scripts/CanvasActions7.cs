@@ -111,7 +111,7 @@ public class CanvasActions7 : MonoBehaviour
   if(isNormalAll) onNormalAll();
 
   int num = 0;
-  int lok = int.Parse(itemName.Substring(4,itemName.Length-4));
+  int itemNum = int.Parse(itemName.Substring(4,itemName.Length-4));
   foreach (KeyValuePair<string,int> pair in listBeenColor)
   {
    if(pair.Value==1)
@@ -229,8 +229,8 @@ public class CanvasActions7 : MonoBehaviour
   {
    num += PlayerPrefs.GetInt("ck_"+Exchange.CanvasName+"_item"+i.ToString(),60);
   }
-  float sss = ((float)num/(float)itemGO.Length);
-  int score = Mathf.RoundToInt(sss);
+  float average = ((float)num/(float)itemGO.Length);
+  int score = Mathf.RoundToInt(average);
   UnityControl.StatisticsTime("score_scene",Exchange.CanvasName,score);
   action = null;itemGO = null;
   ultra = null;
