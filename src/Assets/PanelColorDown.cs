@@ -164,7 +164,7 @@ public class PanelColorDown : MonoBehaviour
 			//change hand
 			hand.transform.parent = currentButton.transform;
 			hand.transform.localPosition = new Vector3(0.161f, 0.02f, 0);
-			GameObject go = Instantiate(touchTX, button.transform.position + new Vector3(0, 1, 0), button.transform.localRotation) as GameObject;
+			GameObject go = Instantiate(touchTX, button.transform.position + new Vector3(0, 1, 0), button.transform.localRotation);
 			Destroy(go, 1);
 		} else {
 			Color c = button.GetComponent<tk2dSprite>().color;
@@ -183,7 +183,7 @@ public class PanelColorDown : MonoBehaviour
 			star.transform.localPosition = new Vector3(0, 0, 0);
 			star.transform.localScale = new Vector3(1, 1, 1);
 			star.SetActive(true);
-			GameObject go = Instantiate(touchTX, button.transform.position + new Vector3(0, 1, 0), button.transform.localRotation) as GameObject;
+			GameObject go = Instantiate(touchTX, button.transform.position + new Vector3(0, 1, 0), button.transform.localRotation);
 			Destroy(go, 1);
 			panel_draw.SendMessage("eraserAndnormalOFF");
 		}

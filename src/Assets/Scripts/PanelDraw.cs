@@ -964,9 +964,8 @@ public class PanelDraw : MonoBehaviour {
 	
 	private void packXor(byte[] _data, int _len, string _pstr) {
 		int i = 0;
-		int len = _len;
 		int strIdx = 0;
-		for (i = 0; i < len; i++) {
+		for (i = 0; i < _len; i++) {
 			if (strIdx >= _pstr.Length) {
 				strIdx = 0;
 			}

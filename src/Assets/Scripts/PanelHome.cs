@@ -65,7 +65,7 @@ public class PanelHome : MonoBehaviour {
 
         buttonMore.SetActive(ADControl.getInstance().IsShowVideo);
         buttonMore.transform.DOLocalRotate(new Vector3(0, 0, -62), 0.5f, RotateMode.Fast).SetLoops(-1, LoopType.Yoyo);
-        GameObject push = Instantiate(pushInstantiate) as GameObject;
+        GameObject push = Instantiate(pushInstantiate);
         push.SendMessage("init", pushArray);
     }
 
@@ -76,7 +76,7 @@ public class PanelHome : MonoBehaviour {
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+            GameObject panelExit = Instantiate(panelExitInstantiate);
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", delegate (string paras, string paras2)
             {
                 ADControl.getInstance().IsShow = false;
@@ -90,7 +90,7 @@ public class PanelHome : MonoBehaviour {
         }
         else
         {
-            GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+            GameObject panelPay = Instantiate(panelPayInstantiate);
 
             panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, delegate (string paras, string paras2)
             {
@@ -135,9 +135,9 @@ public class PanelHome : MonoBehaviour {
         }
         else
         {
-            float screenAspect2 = 1 - (1 - UIadaptation.getOnly()) * 0.5f;
+            float multiple = 1 - (1 - UIadaptation.getOnly()) * 0.5f;
 
-            gameObject.GetComponent<tk2dUIScrollableArea>().VisibleAreaLength /= screenAspect2;
+            gameObject.GetComponent<tk2dUIScrollableArea>().VisibleAreaLength /= multiple;
         }
     }
 
@@ -210,13 +210,13 @@ public class PanelHome : MonoBehaviour {
 
     }
 
-    private void onButton(tk2dUIItem soucre)
+    private void onButton(tk2dUIItem source)
     {
         MainJson.getInstance().Callback -= onJsonCallBack;
         PlayerPrefs.SetFloat("ck_scroll", gameObject.GetComponent<tk2dUIScrollableArea>().contentContainer.transform.localPosition.x);
 
         LockScreen.getInstance().lockAll();
-        canvasNum = soucre.gameObject.name.Substring(6, soucre.gameObject.name.Length - 6);
+        canvasNum = source.gameObject.name.Substring(6, source.gameObject.name.Length - 6);
 
         UnityControl.Statistics("open_scene", "scene" + canvasNum);
 
@@ -230,7 +230,7 @@ public class PanelHome : MonoBehaviour {
         ADControl.getInstance().hideBanner(true);
         ADControl.getInstance().PanelRestShowCallBack -= onPanelRestShow;
         ADControl.getInstance().IsCanShowRest = false;
-        GameObject panelLoading = Instantiate(panelLoadingInstantiate) as GameObject;
+        GameObject panelLoading = Instantiate(panelLoadingInstantiate);
         panelLoading.GetComponent<PanelLoading>().initDelegate(delegate(string paras)
              {
                  if (paras.Equals("close"))
@@ -350,17 +350,15 @@ public class PanelHome : MonoBehaviour {
         {
             temp[i] = data[i];
         }
-        string xorStr = Exchange.all2ToB;
-        packXor(temp, temp.Length, xorStr);
+        packXor(temp, temp.Length, Exchange.all2ToB);
         return temp;
 
     }
 
     private void packXor(byte[] _data, int _len, string _pstr)
     {
-        int len = _len;
         int n = 0;
-        for (int i = 0; i < len; i++)
+        for (int i = 0; i < _len; i++)
         {
             if (n >= _pstr.Length)
             {
@@ -435,7 +433,7 @@ public class PanelHome : MonoBehaviour {
             ADControl.getInstance().hideBanner(true);
             ADControl.getInstance().IsCanShowRest = false;
             ADControl.getInstance().IsShow = true;
-            GameObject panelVideo = Instantiate(panelVideoInstantiate) as GameObject;
+            GameObject panelVideo = Instantiate(panelVideoInstantiate);
             panelVideo.GetComponent<PanelVideo>().initDelegateAuto(delegate (string rs)
             {
                 if (rs.Equals("failed"))

@@ -39,7 +39,7 @@ public class PanelMenu : MonoBehaviour {
 		ADControl.getInstance().IsShow = true;
 
 		if(type.Equals("xiuxi")){
-			GameObject panelExit = GameObject.Instantiate(panelExitInstantiate) as GameObject;
+			GameObject panelExit = GameObject.Instantiate(panelExitInstantiate);
 			panelExit.GetComponent<PanelExit>().initDelegate("xiuxi",new PanelExit.panelClose((string paras,string paras2) => {
 				if(paras2.Equals("1")){
 					buttonPay.SetActive(false);
@@ -52,7 +52,7 @@ public class PanelMenu : MonoBehaviour {
 				}
 			}));
 		}else{
-			GameObject panelPay = GameObject.Instantiate(panelPayInstantiate) as GameObject;
+			GameObject panelPay = GameObject.Instantiate(panelPayInstantiate);
 			panelPay.GetComponent<PanelPay>().initDelegate(str,string.Empty,new PanelPay.panelClose((string paras,string paras2) => {
 				ADControl.getInstance().IsShow = false;
 				if(paras.Equals("close")){
@@ -172,7 +172,7 @@ public class PanelMenu : MonoBehaviour {
 		ADControl.getInstance().IsShow = true;
 
 
-		GameObject panelExit = GameObject.Instantiate(panelExitInstantiate) as GameObject;
+		GameObject panelExit = GameObject.Instantiate(panelExitInstantiate);
 		panelExit.GetComponent<PanelExit>().initDelegate("tuichu",new PanelExit.panelClose((string paras,string paras2) => {
 			if(paras2.Equals("1")){
 				buttonPay.SetActive(false);
@@ -270,7 +270,7 @@ public class PanelMenu : MonoBehaviour {
 		ADControl.getInstance().IsShow = true;
 
 
-		GameObject panelPay = GameObject.Instantiate(panelPayInstantiate) as GameObject;
+		GameObject panelPay = GameObject.Instantiate(panelPayInstantiate);
 		panelPay.GetComponent<PanelPay>().initDelegate("homeButton",string.Empty,new PanelPay.panelClose((string paras,string paras2) => {
 			ADControl.getInstance().IsShow = false;
 			if(paras.Equals("close")){

@@ -47,7 +47,7 @@ public class PanelMenuPush : MonoBehaviour {
 		AudioManagerScript.getInstance().playCanvasButton(button1.gameObject.name);
 
 		ADControl.getInstance().IsCanShowRest = false;
-		GameObject panelLoad = GameObject.Instantiate(panelLoadingInstantiate) as GameObject;
+		GameObject panelLoad = GameObject.Instantiate(panelLoadingInstantiate);
 		panelLoad.GetComponent<PanelLoading>().initDelegate(new PanelLoading.panelClose((paras) => {
 			if(paras.Equals("close")){
 				Application.LoadLevel("colorGame" + button1.gameObject.name);
@@ -65,7 +65,7 @@ public class PanelMenuPush : MonoBehaviour {
 		AudioManagerScript.getInstance().playCanvasButton(button2.gameObject.name);
 
 		ADControl.getInstance().IsCanShowRest = false;
-		GameObject panelLoad = GameObject.Instantiate(panelLoadingInstantiate) as GameObject;
+		GameObject panelLoad = GameObject.Instantiate(panelLoadingInstantiate);
 		panelLoad.GetComponent<PanelLoading>().initDelegate(new PanelLoading.panelClose((paras) => {
 			if(paras.Equals("close")){
 				Application.LoadLevel("colorGame" + button2.gameObject.name);
