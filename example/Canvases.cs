@@ -36,7 +36,7 @@ public static class Canvases
 		public Pic P(int item, float x, float y) { Place[item] = new Vector2(x, y); return this; }
 	}
 
-	// Lengths are the least the code indexes (shared/canvases.md); plain GameObject fields (bg, cao, hutt, hillL, hillR,
+	// Lengths are the least the code indexes; plain GameObject fields (bg, cao, hutt, hillL, hillR,
 	// fence, ob1, ob2, bg2) are found by reflection and get a placeholder child of the same name.
 	private static readonly Pic[] Pics = {
 		null,

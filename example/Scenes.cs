@@ -72,7 +72,7 @@ public static class Scenes
 		var clips = new System.Collections.Generic.List<AudioClip>();
 		foreach (string s in new[] { "bg", "common1", "common2", "inGaming", "paint", "button", "win", "tiny", "scaleTo", "penSmile", "inGaming4", "inGaming5" })
 			clips.Add(new AudioClip(s, 1f));
-		for (int n = 1; n <= 22; n++)
+		for (int n = 1; n <= Exchange.maxCanvasMap; n++)
 		{
 			clips.Add(new AudioClip("canvas" + n, 1f));
 			clips.Add(new AudioClip("canvasButton" + n, 1f));
@@ -159,12 +159,12 @@ public static class Scenes
 		var content = Build.Obj("content", t, 0f, 0f);
 		area.contentContainer = content;
 		area.VisibleAreaLength = W;
-		area.ContentLength = 22 * 2f + 1f;
+		area.ContentLength = Exchange.maxCanvasMap * 2f + 1f;
 
 		var home = go.AddComponent<PanelHome>();
 		home.bg = Build.Sprite("bg", t, 0f, 0f, W, H, 5f);
-		home.buttons = new GameObject[22];
-		for (int i = 1; i <= 22; i++)
+		home.buttons = new GameObject[Exchange.maxCanvasMap];
+		for (int i = 1; i <= Exchange.maxCanvasMap; i++)
 		{
 			float x = -4.5f + (i - 1) * 2f;
 			float y = (i % 2 == 1) ? 1f : -1.2f;

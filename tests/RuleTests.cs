@@ -1,4 +1,4 @@
-// The rules the jobs rest on: where paint lands, the score, the sound bundle, the pay quiz, the lock, the online list.
+// The rules the game rests on: where paint lands, the score, the sound bundle, the pay quiz, the lock, the online list.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -52,7 +52,7 @@ public class RuleTests
 		Play.OpenPicture(3);
 		Play.Tap(Play.Line(4, 1).gameObject);
 		Play.Run("wait 0.2");
-		AudioSource voice = GameObject.Find("AudioManager").transform.Find("canvasEffect").GetComponent<AudioSource>();
+		AudioSource voice = PlayerTests.Source("canvasEffect");
 		Assert.Equal("item4", voice.clip.name);
 		Assert.True(voice.isPlaying);
 	}

@@ -1,13 +1,13 @@
-// One test per job of shared/jobs.md, from the start scene as a player goes.
+// One test for each thing the game lets a player do, from the start scene as a player goes.
 using System.IO;
 using System.Linq;
 using System.Net;
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class PlayerTests
 {
-	static AudioSource Source(string name) { return GameObject.Find("AudioManager").transform.Find(name).GetComponent<AudioSource>(); }
+	internal static AudioSource Source(string name) { return GameObject.Find("AudioManager").transform.Find(name).GetComponent<AudioSource>(); }
 
 	[Fact]
 	public void Start_keeps_the_persistent_objects_and_plays_the_menu_sounds()
@@ -241,7 +241,7 @@ public class JobTests
 	[Fact]
 	public void Every_picture_opens_colours_closes_and_loads_its_drawing_back()
 	{
-		for (int n = 1; n <= 22; n++)
+		for (int n = 1; n <= Exchange.maxCanvasMap; n++)
 		{
 			Play.OpenPicture(n);
 			Play.ColourPart(1);
@@ -253,7 +253,7 @@ public class JobTests
 			Assert.Equal("home", Host.SceneName);
 			Assert.True(Play.Printed("StatisticsTime score_scene Canvas" + n + " "), "picture " + n);
 			Assert.False(Play.Printed("finish_scene"), "picture " + n + " counts as done with one part coloured");
-			Assert.True(GameObject.Find("AudioManager").transform.Find("bg").GetComponent<AudioSource>().isPlaying);
+			Assert.True(Source("bg").isPlaying);
 
 			Play.Run("press Canvas" + n, "wait 3.5");
 			Assert.True(Play.Painted(Play.Draw(Play.Line(1, 1))) > 0, "picture " + n + " did not load its drawing");
