@@ -18,6 +18,8 @@ static class Play
 {
 	static bool started;
 
+	public static AudioSource Source(string name) { return GameObject.Find("AudioManager").transform.Find(name).GetComponent<AudioSource>(); }
+
 	public static void Menu()
 	{
 		Host.TakePrinted();

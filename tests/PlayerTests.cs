@@ -7,8 +7,6 @@ using Xunit;
 
 public class PlayerTests
 {
-	internal static AudioSource Source(string name) { return GameObject.Find("AudioManager").transform.Find(name).GetComponent<AudioSource>(); }
-
 	[Fact]
 	public void Start_keeps_the_persistent_objects_and_plays_the_menu_sounds()
 	{
@@ -19,8 +17,8 @@ public class PlayerTests
 		Assert.Equal("menu", Host.SceneName);
 		foreach (string name in new[] { "locker", "masker", "Android", "AudioManager", "ItselfKeyMonitor", "PreLoad" })
 			Assert.NotNull(GameObject.Find(name));
-		Assert.True(Source("bg").isPlaying);
-		Assert.True(Source("common1").isPlaying);
+		Assert.True(Play.Source("bg").isPlaying);
+		Assert.True(Play.Source("common1").isPlaying);
 		Assert.True(Play.Printed("UTAshowTableScreen HOME"));
 	}
 
@@ -29,8 +27,8 @@ public class PlayerTests
 	{
 		Play.Menu();
 		Play.Run("press bgSound", "press effectSound");
-		Assert.False(Source("bg").isPlaying);
-		Assert.False(Source("common1").isPlaying);
+		Assert.False(Play.Source("bg").isPlaying);
+		Assert.False(Play.Source("common1").isPlaying);
 		Assert.Equal("ck_button_music_mute", Play.Find("bgSound").GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.Equal("ck_button_effect_mute", Play.Find("effectSound").GetComponent<tk2dSprite>().CurrentSprite.name);
 
@@ -41,11 +39,11 @@ public class PlayerTests
 		Play.Run("wait 0.5");
 		Assert.Equal(0, Exchange.bgSound);
 		Assert.Equal(0, Exchange.effectSound);
-		Assert.False(Source("bg").isPlaying);
+		Assert.False(Play.Source("bg").isPlaying);
 
 		Play.Run("press bgSound", "press effectSound");
 		Assert.Equal(1, PlayerPrefs.GetInt("bgSound", 0));
-		Assert.True(Source("bg").isPlaying);
+		Assert.True(Play.Source("bg").isPlaying);
 	}
 
 	[Fact]
@@ -209,7 +207,7 @@ public class PlayerTests
 		Assert.Equal(from, item.position);   // nothing coloured yet: the parts stay put
 
 		Play.ColourAllParts();
-		Assert.Equal("winCanvas1", Source("canvasEffect").clip.name);
+		Assert.Equal("winCanvas1", Play.Source("canvasEffect").clip.name);
 		Play.Run("press back", "press buttonQuit", "wait 0.5");
 		Assert.True(Play.Printed("finish_scene scene1"));
 		Assert.Equal(1, PlayerPrefs.GetInt("map1Canvas2", 0));
@@ -253,7 +251,7 @@ public class PlayerTests
 			Assert.Equal("home", Host.SceneName);
 			Assert.True(Play.Printed("StatisticsTime score_scene Canvas" + n + " "), "picture " + n);
 			Assert.False(Play.Printed("finish_scene"), "picture " + n + " counts as done with one part coloured");
-			Assert.True(Source("bg").isPlaying);
+			Assert.True(Play.Source("bg").isPlaying);
 
 			Play.Run("press Canvas" + n, "wait 3.5");
 			Assert.True(Play.Painted(Play.Draw(Play.Line(1, 1))) > 0, "picture " + n + " did not load its drawing");
@@ -291,10 +289,10 @@ public class PlayerTests
 		Play.Run("sdk home rightTop2 1", "press buttonPay");
 		Assert.NotNull(Play.Find("PanelPay(Clone)"));
 		Play.Run("press buttonClose", "sdk home bg 0");
-		Assert.False(Source("bg").isPlaying);
+		Assert.False(Play.Source("bg").isPlaying);
 		Play.Run("sdk minigame success");
 		Assert.Null(keyMonitor.getInstance().CurrentReceiver);
-		Assert.False(Source("common1").isPlaying);
+		Assert.False(Play.Source("common1").isPlaying);
 	}
 
 	[Fact]

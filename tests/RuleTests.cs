@@ -52,7 +52,7 @@ public class RuleTests
 		Play.OpenPicture(3);
 		Play.Tap(Play.Line(4, 1).gameObject);
 		Play.Run("wait 0.2");
-		AudioSource voice = PlayerTests.Source("canvasEffect");
+		AudioSource voice = Play.Source("canvasEffect");
 		Assert.Equal("item4", voice.clip.name);
 		Assert.True(voice.isPlaying);
 	}
