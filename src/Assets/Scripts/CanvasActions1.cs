@@ -309,6 +309,7 @@ public class CanvasActions1 : MonoBehaviour {
 					while (!www.isDone) {
 					}
 					if (www.error != null) {
+						listBeenColor ["item" + i] = 0;
 					} else {
 						www.LoadImageIntoTexture (draw.Find ("draw").GetComponent<SpriteRenderer> ().sprite.texture);
 					}

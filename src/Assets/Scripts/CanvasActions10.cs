@@ -277,7 +277,7 @@ public class CanvasActions10 : MonoBehaviour
                     listBeenColor["item" + i] = 1;
                     WWW www = new WWW(path);
                     while (!www.isDone) { }
-                    if (www.error != null) { }
+                    if (www.error != null) { listBeenColor["item" + i] = 0; }
                     else
                     {
                         www.LoadImageIntoTexture(draw.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);

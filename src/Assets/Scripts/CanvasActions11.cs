@@ -372,6 +372,7 @@ public class CanvasActions11 : MonoBehaviour
                     }
                     if (www.error != null)
                     {
+                        listBeenColor["item" + i.ToString()] = 0;
                     }
                     else
                     {

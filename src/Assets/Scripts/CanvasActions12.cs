@@ -335,6 +335,7 @@ public class CanvasActions12 : MonoBehaviour
 					}
 					if (www.error != null) 
 					{
+						listBeenColor ["item" + i.ToString ()] = 0;
 					} 
 					else 
 					{

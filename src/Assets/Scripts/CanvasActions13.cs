@@ -328,7 +328,7 @@ public class CanvasActions13 : MonoBehaviour
                     }
                     if (tempWWW.error != null)
                     {
-
+                        listBeenColor["item" + i] = 0;
                     }
                     else
                     {

@@ -344,7 +344,7 @@ public class CanvasActions14 : MonoBehaviour
                     }
                     if (tempWWW.error != null)
                     {
-
+                        listBeenColor["item" + i] = 0;
                     }
                     else
                     {

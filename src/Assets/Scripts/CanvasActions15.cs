@@ -325,7 +325,7 @@ public class CanvasActions15 : MonoBehaviour
                     }
                     if (tempWWW.error != null)
                     {
-
+                        listBeenColor["item" + i] = 0;
                     }
                     else
                     {

@@ -264,6 +264,10 @@ public class CanvasActions16 : MonoBehaviour
 					{
 						www.LoadImageIntoTexture(line.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
 					}
+					else
+					{
+						listBeenColor["item" + i.ToString()] = 0;
+					}
 				}
 				else
 				{

@@ -261,6 +261,10 @@ public class CanvasActions17 : MonoBehaviour
 					{
 						www.LoadImageIntoTexture(line.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
 					}
+					else
+					{
+						listBeenColor["item" + i.ToString()] = 0;
+					}
 				}
 				else
 				{

@@ -257,6 +257,10 @@ public class CanvasActions18 : MonoBehaviour
 					{
 						www.LoadImageIntoTexture(line.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
 					}
+					else
+					{
+						listBeenColor["item" + i.ToString()] = 0;
+					}
 				}
 				else
 				{

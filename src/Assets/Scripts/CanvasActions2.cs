@@ -323,7 +323,7 @@ public class CanvasActions2 : MonoBehaviour
                     WWW loadPic = new WWW(pathRead);
                     while (!loadPic.isDone) { }
                     if (loadPic.error != null)
-                    { }
+                    { listBeenColor["item" + i.ToString()] = 0; }
                     else
                     {
                         loadPic.LoadImageIntoTexture(childT.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);

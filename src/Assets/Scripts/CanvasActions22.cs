@@ -186,7 +186,7 @@ public	GameObject[] actionAdd;
 					listBeenColor["item"+i.ToString()] = 1;
 					WWW www = new WWW (url);while (!www.isDone) {}
 					if (www.error != null) {
-						
+						listBeenColor["item"+i.ToString()] = 0;
 					} else { 
 						www.LoadImageIntoTexture(nowInto.Find("draw").GetComponent<SpriteRenderer> ().sprite.texture);
 					}

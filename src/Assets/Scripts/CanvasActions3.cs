@@ -291,7 +291,7 @@ public class CanvasActions3 : MonoBehaviour {
 					while(!www.isDone){						
 					}
 					if (www.error != null) {
-						
+						listBeenColor ["item" + i.ToString ()] = 0;
 					} else {						
 						www.LoadImageIntoTexture (childLink.Find ("draw").GetComponent<SpriteRenderer> ().sprite.texture);						
 					}

@@ -118,7 +118,7 @@ public class CanvasActions4 : MonoBehaviour{
                 }
                 if(listActionAdd.ContainsKey(item.Key)){
                     int[] arrList = listActionAdd[item.Key];
-                    if(item.Key.Equals("itemName")){
+                    if(item.Key.Equals(itemName)){
                         for(int j = 0; j <= arrList.Length-1; j++){
                             actionAdd[arrList[j]].SetActive(false);
                         }      
@@ -219,6 +219,7 @@ public class CanvasActions4 : MonoBehaviour{
                     WWW www = new WWW(fullPath);
                     while (!www.isDone) {}
                     if (www.error != null){ 
+                        listBeenColor["item"+i]=0;
                     }
                     else{
                         www.LoadImageIntoTexture(itemTran.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
@@ -262,6 +263,7 @@ public class CanvasActions4 : MonoBehaviour{
     private int snowInt4 =-1;
     void OnEnable() {
         for(int i = 1; i <= 4; i++){
+            ultra[i].GetComponent<tk2dButton>().ButtonPressedEvent-= new tk2dButton.ButtonHandlerDelegate(onButtonSnow);
             ultra[i].GetComponent<tk2dButton>().ButtonPressedEvent+= new tk2dButton.ButtonHandlerDelegate(onButtonSnow);
         }
     }

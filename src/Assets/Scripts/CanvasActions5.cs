@@ -234,6 +234,7 @@ public class CanvasActions5 : MonoBehaviour{
                     WWW www = new WWW(fullPath);
                     while (!www.isDone) {}
                     if (www.error != null){ 
+                        listBeenColor["item"+i]=0;
                     }
                     else{
                         www.LoadImageIntoTexture(itemTran.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);

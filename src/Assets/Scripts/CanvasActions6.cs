@@ -230,6 +230,8 @@ public class CanvasActions6 : MonoBehaviour
      while(!(image.isDone)) {}
      if(image.error == null)
       image.LoadImageIntoTexture(childTemp.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
+     else
+      listBeenColor["item"+i.ToString()] = 0;
     }
     else
     {

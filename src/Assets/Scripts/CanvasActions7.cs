@@ -272,6 +272,8 @@ public class CanvasActions7 : MonoBehaviour
      while(!(image.isDone)) {}
      if(image.error == null)
       image.LoadImageIntoTexture(childTemp.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
+     else
+      listBeenColor["item"+i.ToString()] = 0;
     }
     else
     {

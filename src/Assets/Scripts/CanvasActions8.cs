@@ -274,6 +274,10 @@ public class CanvasActions8 : MonoBehaviour {
                         www.LoadImageIntoTexture(lineTmpTr.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
 
                     }
+                    else
+                    {
+                        listBeenColor["item" + i] = 0;
+                    }
                 }
                 else {
                     listBeenColor["item" + i] = 0;

@@ -290,6 +290,10 @@ public class CanvasActions9 : MonoBehaviour {
                         www.LoadImageIntoTexture(lineTmpTr.Find("draw").GetComponent<SpriteRenderer>().sprite.texture);
 
                     }
+                    else
+                    {
+                        listBeenColor["item" + i] = 0;
+                    }
                 }
                 else {
                     listBeenColor["item" + i] = 0;

@@ -938,6 +938,7 @@ public class PanelDraw : MonoBehaviour {
 					}
 					if (wwwMode.error != null) // 是否加载出错
 					{
+						beenColorList[i-1] = 0;
 					}
 					else
 					{
